@@ -169,6 +169,8 @@ namespace torneTec.Common.Configuration
 
         public string PythonVersion => pythonVersion;
 
+        public string ToolVersion => toolVersion;
+
         public string ProductName => productName;
 
         public string InstallationGuid => releaseGuid;
