@@ -82,6 +82,26 @@ namespace torneTec.Common.Configuration
         public EnvironmentAccessor(bool createDirectoriesAutomatically)
         {
             CreateDirectoriesAutomatically = createDirectoriesAutomatically;
+            SetLinuxParts();
+            Initialize();
+        }
+
+        /// <summary>
+        /// This overload reads the configuration file named after the given executable instead of
+        /// the running process.
+        /// </summary>
+        public EnvironmentAccessor(string exePath)
+        {
+            CreateDirectoriesAutomatically = true;
+            SetLinuxParts();
+            this.SetExecutablePath(exePath);
+        }
+
+        /// <summary>
+        /// On Linux, folder parts are lower-cased and the process-wide temp suffix is made.
+        /// </summary>
+        private void SetLinuxParts()
+        {
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
             {
                 torneTecPart = torneTecPart.ToLowerInvariant();
@@ -94,17 +114,6 @@ namespace torneTec.Common.Configuration
                     randomPart = Path.GetRandomFileName().Remove(8);
                 }
             }
-            Initialize();
-        }
-
-        /// <summary>
-        /// This overload reads the configuration file named after the given executable instead of
-        /// the running process.
-        /// </summary>
-        public EnvironmentAccessor(string exePath)
-        {
-            CreateDirectoriesAutomatically = true;
-            this.SetExecutablePath(exePath);
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
-using System.Threading;
 using System.Globalization;
+using System.Threading;
 using Microsoft.Win32;
 using Xunit;
 
@@ -18,7 +18,7 @@ namespace torneTec.Common.Configuration.Tests
 
         public EnvironmentAccessorTests()
         {
-            globalFolder = TestFiles.CreateGlobalFolder("torneTec", guid);
+            globalFolder = TestFiles.CreateGlobalFolder(guid);
         }
 
         public void Dispose()
@@ -26,7 +26,7 @@ namespace torneTec.Common.Configuration.Tests
             Directory.Delete(directory, true);
             if (Directory.Exists(globalFolder))
                 Directory.Delete(globalFolder, true);
-            string local = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "torneTec", guid);
+            string local = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "tornetec", guid);
             if (Directory.Exists(local))
                 Directory.Delete(local, true);
         }
@@ -49,6 +49,7 @@ namespace torneTec.Common.Configuration.Tests
             Assert.Equal(globalFolder, accessor.CommonGlobalSettingsPath);
             Assert.True(Directory.Exists(accessor.ApplicationSettingsPath));
             Assert.EndsWith(Path.Combine(guid, "designer"), accessor.ApplicationSettingsPath);
+            Assert.Matches("designer-[a-z0-9]{8}$", accessor.TempPath);
 
             Assert.Equal(app, accessor.SetExecutablePath(other));
             Assert.Equal("other.exe", accessor.ExecutableName);

@@ -17,7 +17,7 @@ namespace torneTec.Common.Configuration.Tests
 
         public RunningProgramFixture()
         {
-            TestFiles.CreateGlobalFolder("tornetec", Guid);
+            TestFiles.CreateGlobalFolder(Guid);
             // On Linux the fallback name has the lower-case folder part.
             TestFiles.WriteConfiguration(LibraryFolder, "tornetec", "RunningProduct", Guid);
             Default = new EnvironmentAccessor();

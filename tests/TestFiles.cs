@@ -34,11 +34,12 @@ namespace torneTec.Common.Configuration.Tests
         }
 
         /// <summary>
-        /// The global settings folder that a product's installation makes.
+        /// The global settings folder that a product's installation makes, with Linux's lower-case
+        /// folder part.
         /// </summary>
-        public static string CreateGlobalFolder(string torneTecPart, string guid)
+        public static string CreateGlobalFolder(string guid)
         {
-            return Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), torneTecPart, guid)).FullName;
+            return Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "tornetec", guid)).FullName;
         }
     }
 }
