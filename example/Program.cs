@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using torneTec.Common.Configuration;
 
 namespace Example
@@ -37,6 +38,21 @@ namespace Example
                 accessor.WriteSettings.WriteInt32("Example", "Runs", runs);
                 Console.WriteLine("User setting Runs:       {0} written, {1} read back", runs, accessor.ReadSettings.ReadInt32("Example", "Runs", 0));
             }
+
+            ExampleSettings settings = new ExampleSettings();
+            Console.WriteLine("Settings class:          last started {0}", settings.LastStarted);
+            settings.LastStarted = DateTime.Now.ToString("s");
+            settings.Save();
         }
+    }
+
+    /// <summary>
+    /// A settings class whose user settings the library's provider keeps.
+    /// </summary>
+    [SettingsProvider(typeof(ConfigurationSettingsProvider))]
+    internal class ExampleSettings : ApplicationSettingsBase
+    {
+        [UserScopedSetting, DefaultSettingValue("never")]
+        public string LastStarted { get { return (string)this["LastStarted"]; } set { this["LastStarted"] = value; } }
     }
 }

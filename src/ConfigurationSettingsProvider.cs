@@ -166,10 +166,10 @@ namespace torneTec.Common.Configuration
                         defaultValue = readSettings.ReadString(section, prop.Name, (string)Convert.ChangeType(prop.DefaultValue, propType, numberFormat));
                     }
 
-                    propValue.PropertyValue = defaultValue;
-                    // The typed value is also set as the serialized value, so the provider's
-                    // consumer does not deserialize it again.
+                    // The typed value is also set as the serialized value, and the property
+                    // value after it, so the provider's consumer does not deserialize it again.
                     propValue.SerializedValue = defaultValue;
+                    propValue.PropertyValue = defaultValue;
 
                     propValues.Add(propValue);
                 }
