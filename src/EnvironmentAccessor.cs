@@ -71,6 +71,14 @@ namespace torneTec.Common.Configuration
 
         private ConfigurationException lastException;
 
+        /// <summary>
+        /// Connects the resolver of the companion interface assembly once per process.
+        /// </summary>
+        static EnvironmentAccessor()
+        {
+            new AssemblyResolver();
+        }
+
         public EnvironmentAccessor() : this(true)
         {
         }
