@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 
 namespace torneTec.Common.Configuration
@@ -9,6 +10,8 @@ namespace torneTec.Common.Configuration
     /// </summary>
     internal class ReadSettings : IReadSettings
     {
+        private delegate bool TryParse<T>(string text, NumberStyles style, IFormatProvider provider, out T value);
+
         private readonly XmlSettingsHandler handler;
 
         public ReadSettings() : this(EnvironmentAccessor.GetDefaultEnvironmentAccessor())
@@ -26,43 +29,43 @@ namespace torneTec.Common.Configuration
 
         public float ReadFloat32(string section, string key, float defaultValue)
         {
-            float value;
-            return float.TryParse(handler.Read(section, key), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+            return Read(section, key, defaultValue, float.TryParse, NumberStyles.Float);
         }
 
         public double ReadFloat64(string section, string key, double defaultValue)
         {
-            double value;
-            return double.TryParse(handler.Read(section, key), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+            return Read(section, key, defaultValue, double.TryParse, NumberStyles.Float);
         }
 
         public int ReadInt32(string section, string key, int defaultValue)
         {
-            int value;
-            return int.TryParse(handler.Read(section, key), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+            return Read(section, key, defaultValue, int.TryParse, NumberStyles.Integer);
         }
 
         public long ReadInt64(string section, string key, long defaultValue)
         {
-            long value;
-            return long.TryParse(handler.Read(section, key), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+            return Read(section, key, defaultValue, long.TryParse, NumberStyles.Integer);
         }
 
         public uint ReadUInt32(string section, string key, uint defaultValue)
         {
-            uint value;
-            return uint.TryParse(handler.Read(section, key), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+            return Read(section, key, defaultValue, uint.TryParse, NumberStyles.Integer);
         }
 
         public ulong ReadUInt64(string section, string key, ulong defaultValue)
         {
-            ulong value;
-            return ulong.TryParse(handler.Read(section, key), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+            return Read(section, key, defaultValue, ulong.TryParse, NumberStyles.Integer);
         }
 
         public string ReadString(string section, string key, string defaultValue)
         {
             return handler.Read(section, key) ?? defaultValue;
+        }
+
+        private T Read<T>(string section, string key, T defaultValue, TryParse<T> tryParse, NumberStyles style)
+        {
+            T value;
+            return tryParse(handler.Read(section, key), style, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
         }
     }
 }
