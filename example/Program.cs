@@ -16,7 +16,7 @@ namespace Example
                 Console.WriteLine("Product:                 {0} ({1})", accessor.ProductName, accessor.InstallationGuid);
                 Console.WriteLine("Release and versions:    {0}, {1}.{2}.{3}.{4}, tool {5}, Python {6}", accessor.Release, accessor.MajorVersion,
                     accessor.MinorVersion, accessor.MaintenanceVersion, accessor.BuildVersion, accessor.ToolVersion, accessor.PythonVersion);
-                Console.WriteLine("Executable:              {0} in {1}", accessor.ExecutableName, accessor.ExecutablePath);
+                Console.WriteLine("Executable:              {0}", accessor.ExecutablePath);
                 Console.WriteLine("Installation set:        {0}", accessor.InstallationSetPath);
                 Console.WriteLine("Product root:            {0}", accessor.ProductRoot);
                 Console.WriteLine("User settings:           {0}", accessor.ApplicationSettingsPath);

@@ -165,6 +165,11 @@ namespace torneTec.Common.Configuration
                     {
                         defaultValue = readSettings.ReadString(section, prop.Name, (string)Convert.ChangeType(prop.DefaultValue, propType, numberFormat));
                     }
+                    else
+                    {
+                        // Other types are not stored, so their declared default is deserialized.
+                        defaultValue = propValue.PropertyValue;
+                    }
 
                     // The typed value is also set as the serialized value, and the property
                     // value after it, so the provider's consumer does not deserialize it again.

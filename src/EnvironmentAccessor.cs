@@ -160,7 +160,7 @@ namespace torneTec.Common.Configuration
         {
             get
             {
-                return this.executableDirectory;
+                return this.executablePath;
             }
             set
             {
@@ -329,6 +329,7 @@ namespace torneTec.Common.Configuration
                 // The path is normalized to a full path before the executable name and directory
                 // are derived from it.
                 executablePath = Path.GetFullPath(newExecutablePath);
+                productExtensions.Clear();
                 executableName = GetExecutableName();
                 executableDirectory = Path.GetDirectoryName(executablePath);
                 if (null != executableDirectory)
@@ -525,7 +526,7 @@ namespace torneTec.Common.Configuration
                                 }
                                 else if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
                                 {
-                                    productPart = productName.ToLowerInvariant();
+                                    productPart = productName?.ToLowerInvariant();
                                 }
 
                                 string installationSetInfoPath = configurationReader.GetAttribute("InstallationSetInfoPath");
@@ -615,10 +616,11 @@ namespace torneTec.Common.Configuration
                                                 }
 
                                                 // The work folder is
-                                                // Documents\torneTec\<product>\<release>; it is not
+                                                // Documents\torneTec\<product>\<release>, or without
+                                                // the release part when none is given; it is not
                                                 // created.
                                                 this.userWorkFolder = CreatePathFromList(new string[]
-                                            { Environment.GetFolderPath(Environment.SpecialFolder.Personal), torneTecPart, productPart, Release }, PathConstraints.None);
+                                            { Environment.GetFolderPath(Environment.SpecialFolder.Personal), torneTecPart, productPart, Release ?? string.Empty }, PathConstraints.None);
 
                                                 if (null != productPath)
                                                 {

@@ -27,7 +27,7 @@ namespace torneTec.Common.Configuration
                 // Store the path
                 executablePath = GetUNCPath(path.Trim().ToLowerInvariant());
                 // A null path leaves both fields null.
-                uri = new Uri(executablePath);
+                uri = new Uri(executablePath, UriKind.RelativeOrAbsolute);
             }
         }
 
@@ -94,13 +94,12 @@ namespace torneTec.Common.Configuration
             if (false == result)
             {
                 // Both null
-                result = ((this == null) || (other == null));
+                result = ((this == null) && (other == null));
             }
             if (false == result)
             {
-                // If MakeRelativeUri returns something other than the other URI, the two URIs were
-                // found to be related, and the keys count as equal.
-                result = (uri.MakeRelativeUri(other.uri) != other.uri);
+                // The keys count as equal when their URIs are; a key never equals null.
+                result = (other != null) && (uri == other.uri);
             }
             return result;
         }

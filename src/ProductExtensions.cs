@@ -17,5 +17,10 @@ namespace torneTec.Common.Configuration
         {
             extensions.Add(extension);
         }
+
+        internal void Clear()
+        {
+            extensions.Clear();
+        }
     }
 }

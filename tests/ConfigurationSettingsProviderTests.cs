@@ -1,3 +1,4 @@
+using System;
 using System.Configuration;
 using Xunit;
 
@@ -33,6 +34,9 @@ namespace torneTec.Common.Configuration.Tests
         [UserScopedSetting, DefaultSettingValue("never saved")]
         public string Note { get { return (string)this["Note"]; } set { this["Note"] = value; } }
 
+        [UserScopedSetting, DefaultSettingValue("Friday")]
+        public DayOfWeek Day { get { return (DayOfWeek)this["Day"]; } set { this["Day"] = value; } }
+
         [ApplicationScopedSetting, DefaultSettingValue("shipped")]
         public string Edition { get { return (string)this["Edition"]; } set { this["Edition"] = value; } }
     }
@@ -58,6 +62,7 @@ namespace torneTec.Common.Configuration.Tests
             Assert.Equal("Plan", read.Title);
             Assert.Equal("never saved", read.Note);
             Assert.Equal("shipped", read.Edition);
+            Assert.Equal(DayOfWeek.Friday, read.Day);
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace torneTec.Common.Configuration.Tests
             EnvironmentAccessor accessor = new EnvironmentAccessor(app);
             Assert.True(accessor.IsConfigurationValidEx());
             Assert.Equal("app.exe", accessor.ExecutableName);
-            Assert.Equal(directory, accessor.ExecutablePath);
+            Assert.Equal(app, accessor.ExecutablePath);
             Assert.Equal("Designer", accessor.ProductName);
             Assert.Equal(guid, accessor.InstallationGuid);
             Assert.Equal("2026", accessor.Release);
