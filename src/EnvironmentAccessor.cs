@@ -229,13 +229,13 @@ namespace torneTec.Common.Configuration
         {
             get
             {
-                // Double-checked locking: the object cast forces a reference comparison, and the
-                // second check stops two threads from both creating an instance.
-                if (null == (object) readSettings)
+                // Double-checked locking: the second check stops two threads from both creating
+                // an instance.
+                if (null == readSettings)
                 {
                     lock (objectLock)
                     {
-                        if (null == (object) readSettings)
+                        if (null == readSettings)
                         {
                             readSettings = new ReadSettings(this);
                         }
@@ -249,11 +249,11 @@ namespace torneTec.Common.Configuration
         {
             get
             {
-                if (null == (object) readSettingsGlobal)
+                if (null == readSettingsGlobal)
                 {
                     lock (objectLock)
                     {
-                        if (null == (object) readSettingsGlobal)
+                        if (null == readSettingsGlobal)
                         {
                             readSettingsGlobal = new ReadSettingsGlobal(this);
                         }
@@ -267,11 +267,11 @@ namespace torneTec.Common.Configuration
         {
             get
             {
-                if (null == (object) writeSettings)
+                if (null == writeSettings)
                 {
                     lock (objectLock)
                     {
-                        if (null == (object) writeSettings)
+                        if (null == writeSettings)
                         {
                             writeSettings = new WriteSettings(this);
                         }
