@@ -22,11 +22,11 @@ namespace torneTec.Common.Configuration
 
         public ExecutablePathKey(string path)
         {
+            // A null path leaves both fields null.
             if (path != null)
             {
                 // Store the path
                 executablePath = GetUNCPath(path.Trim().ToLowerInvariant());
-                // A null path leaves both fields null.
                 uri = new Uri(executablePath, UriKind.RelativeOrAbsolute);
             }
         }
@@ -45,16 +45,15 @@ namespace torneTec.Common.Configuration
             // Only do anything if we are using Windows
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows) && (originalPath != null) && Path.IsPathRooted(originalPath))
             {
-                int maxPathLength = 260;
                 // Copy the path to the buffer
-                StringBuilder sb = new StringBuilder(maxPathLength);
+                StringBuilder sb = new StringBuilder(NativeMethods.MAX_PATH);
                 if (originalPath.Length > 2 && originalPath[1] == ':')
                 {
                     char c = originalPath[0];
                     if (c >= 'a' && c <= 'z' || c >= 'A' && c <= 'Z')
                     {
                         // only for drive letters do this
-                        int sizeReceived = maxPathLength;
+                        int sizeReceived = NativeMethods.MAX_PATH;
                         // obtain the UNC path
                         string drive = originalPath.Substring(0, 2);
 
@@ -72,7 +71,7 @@ namespace torneTec.Common.Configuration
                         if (error == NativeMethods.NO_ERROR)
                         {
                             string rest = Path.GetFullPath(originalPath).Substring(Path.GetPathRoot(originalPath).Length);
-                            result = Path.Combine(sb.ToString().TrimEnd(new char[0]), rest);
+                            result = Path.Combine(sb.ToString().TrimEnd(), rest);
                         }
                     }
                 }

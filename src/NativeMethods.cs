@@ -10,7 +10,7 @@ namespace torneTec.Common.Configuration
     /// </summary>
     internal static class NativeMethods
     {
-        internal const uint MAX_PATH = 260;
+        internal const int MAX_PATH = 260;
         internal const int ERROR_INSUFFICIENT_BUFFER = 122;
         internal const int ERROR_MORE_DATA = 234;
         internal const int NO_ERROR = 0;
