@@ -188,9 +188,7 @@ namespace torneTec.Common.Configuration
         /// </summary>
         private static string GetSection(SettingsContext context)
         {
-            string section = null;
-            section = context["GroupName"] as string;
-            return section;
+            return context["GroupName"] as string;
         }
 
         /// <summary>
