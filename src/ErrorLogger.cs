@@ -50,7 +50,7 @@ namespace torneTec.Common.Configuration
             {
                 // Writing fails when the source is not registered or access is denied; the catch
                 // keeps logging from masking the original error.
-                logEntry.WriteEntry(informationString, EventLogEntryType.Information);
+                eventLog.WriteEntry(informationString, EventLogEntryType.Information);
             }
             catch (Exception ex)
             {
@@ -66,7 +66,7 @@ namespace torneTec.Common.Configuration
         {
             try
             {
-                logEntry.WriteEntry(informationString, EventLogEntryType.Error);
+                eventLog.WriteEntry(informationString, EventLogEntryType.Error);
             }
             catch (Exception ex)
             {
@@ -85,7 +85,7 @@ namespace torneTec.Common.Configuration
                 // Entries have the form "message (source)". Source is the assembly or application
                 // that raised the exception and may be null.
                 string formatException = string.Format("{0} ({1})", exceptionToLog.Message, exceptionToLog.Source);
-                logEntry.WriteEntry(formatException, eventType);
+                eventLog.WriteEntry(formatException, eventType);
             }
             catch (Exception ex)
             {
@@ -101,7 +101,7 @@ namespace torneTec.Common.Configuration
         /// <summary>
         /// Created once per process, bound to the local machine's Application log.
         /// </summary>
-        private static EventLog logEntry = new EventLog("Application", System.Environment.MachineName, eventLogSource);
+        private static EventLog eventLog = new EventLog("Application", Environment.MachineName, eventLogSource);
         #endregion Class data
     }
 }
