@@ -706,17 +706,17 @@ namespace torneTec.Common.Configuration
         private string GetConfigurationFilePath()
         {
             string configurationFilePath = null;
-            string csName = Path.GetFileNameWithoutExtension(executableName);
+            string executableBaseName = Path.GetFileNameWithoutExtension(executableName);
 
             string assemblyPath = GetAssemblyPath();
             if (!string.IsNullOrEmpty(assemblyPath))
             {
-                configurationFilePath = Path.Combine(assemblyPath, csName + ConfigurationFileName);
+                configurationFilePath = Path.Combine(assemblyPath, executableBaseName + ConfigurationFileName);
             }
 
             if (string.IsNullOrEmpty(configurationFilePath) || !File.Exists(configurationFilePath))
             {
-                configurationFilePath = Path.Combine(executableDirectory, csName + ConfigurationFileName);
+                configurationFilePath = Path.Combine(executableDirectory, executableBaseName + ConfigurationFileName);
             }
 
             if (string.IsNullOrEmpty(configurationFilePath) || !File.Exists(configurationFilePath))
